@@ -1,5 +1,4 @@
 using b_Setup.Common;
-using ModuleReuse.Common;
 using System;
 using System.Collections.Generic;
 using System.IO;
