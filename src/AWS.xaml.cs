@@ -24,6 +24,18 @@ namespace b_Setup
         public AWS()
         {
             InitializeComponent();            
+            awsFilePath.NextClick += AWS_NextClick;
+            awsFilePath.FolderBrowserPathChange += AWS_FolderBrowserPathChange;
+            awsCopy.NextClick += CopyStep_NextClick;
+            awsCopy.PreviousClick += AWS_PreviousClick;
+            awsdb.NextClick += AWS_NextClick;
+            awsdb.PreviousClick += AWS_PreviousClick;
+            awsPLCIP.NextClick += AWS_NextClick;
+            awsPLCIP.PreviousClick += AWS_PreviousClick;
+            awsMachine.NextClick += AWS_NextClick;
+            awsMachine.PreviousClick += AWS_PreviousClick;
+            awsOtherMachine.NextClick += AWS_NextClick;
+            awsOtherMachine.PreviousClick += AWS_PreviousClick;
         }
 
         #region Window Event
@@ -222,6 +234,8 @@ namespace b_Setup
                 {
                     UnicodeEncoding uEncoding = new UnicodeEncoding();
                     byte[] bytes = uEncoding.GetBytes(vbs);
+                    // Windows Script Host reads a UTF-16 script only after its byte order mark.
+                    fs.Write(uEncoding.GetPreamble(), 0, uEncoding.GetPreamble().Length);
                     fs.Write(bytes, 0, bytes.Length);
                     fs.Flush();
                     fs.Close();
@@ -404,6 +418,7 @@ namespace b_Setup
                               awsdb.SetDBIP("127.0.0.1\\SQLExpress",installPath);
                               break;
                           case "tabiplcsetting":
+                              awsPLCIP.SetInstallPath(installPath);
                               switch (LineNO)
                               {
                                   case LineNoEnum.Line_No_1:

@@ -113,7 +113,7 @@ namespace b_Setup.SetupControl
         /// a message, and the file is saved even when nothing matched. Returns false only when an
         /// exception is thrown.
         /// </summary>
-        private bool SavePLCIP(string path, List<string> name, string ip, string stationNo)
+        internal static bool SavePLCIP(string path, List<string> name, string ip, string stationNo)
         {
             bool returnValue = false;
             try
