@@ -178,88 +178,6 @@ namespace b_Setup
 
         #endregion
 
-        #region  CreateVBS
-
-        /// <summary>
-        /// RunProcess
-        /// </summary>
-        private void RunProcess()
-        {
-            try
-            {
-                // This is the same path WriteToTemp writes to. The script is opened through its
-                // file association.
-                string temFile = Environment.GetFolderPath(Environment.SpecialFolder.Templates) + "\\temp.vbs";
-                if (File.Exists(temFile))
-                {
-                    System.Diagnostics.Process.Start(temFile);
-                }
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(ex.Message);
-            }
-        }
-
-        /// <summary>
-        /// The script saves "AutoScale.lnk" on the desktop, pointing at
-        /// installPath\AWS\Debug\AutoScale.exe, for example "D:\Program
-        /// Files\AWS\Debug\AutoScale.exe". Its working directory is the wizard's current directory
-        /// at the time the script is built.
-        /// </summary>
-        private string CreateVBS()
-        {
-            StringBuilder strBuilder = new StringBuilder();
-            strBuilder.AppendLine("set WshShell = WScript.CreateObject(\"WScript.Shell\") ");
-            strBuilder.AppendLine("strDesktop = WshShell.SpecialFolders(\"Desktop\")");
-            strBuilder.AppendLine(string.Format("set oShellLink = WshShell.CreateShortcut(strDesktop & \"\\{0}.lnk\") ", "AutoScale"));
-            strBuilder.AppendLine(string.Format("oShellLink.TargetPath = \"{0}\" ", installPath + @"\AWS\Debug\AutoScale.exe"));
-            strBuilder.AppendLine("oShellLink.WindowStyle = 1");
-            strBuilder.AppendLine("oShellLink.Description = \"OBMEVAN AutoScale\"");
-            strBuilder.AppendLine("oShellLink.WorkingDirectory = \"" + Environment.CurrentDirectory + "\"");
-            strBuilder.AppendLine("oShellLink.Save");
-            return strBuilder.ToString();
-        }
-
-
-        private void WriteToTemp(string vbs)
-        {
-            if (!string.IsNullOrEmpty(vbs))
-            {
-                string temFile = Environment.GetFolderPath(Environment.SpecialFolder.Templates) + "\\temp.vbs";
-                // FileMode.Create replaces any earlier temp.vbs. Write errors are dropped, and the
-                // finally block still releases the file.
-                FileStream fs = new FileStream(temFile, FileMode.Create, FileAccess.Write);
-                try
-                {
-                    UnicodeEncoding uEncoding = new UnicodeEncoding();
-                    byte[] bytes = uEncoding.GetBytes(vbs);
-                    // Windows Script Host reads a UTF-16 script only after its byte order mark.
-                    fs.Write(uEncoding.GetPreamble(), 0, uEncoding.GetPreamble().Length);
-                    fs.Write(bytes, 0, bytes.Length);
-                    fs.Flush();
-                    fs.Close();
-                }
-                catch (Exception)
-                {
-                }
-                finally
-                {
-                    fs.Dispose();
-                }
-            }
-        }
-
-        private void uProcessStep_InstallComplate()
-        {
-            string vbs = CreateVBS();
-            WriteToTemp(vbs);
-            RunProcess();
-        }
-
-        #endregion
-
-
         /// <summary>
         /// Extraction and the DB, machine and shortcut steps all read this value, so it must be set
         /// before the Copy tab is selected.
@@ -304,9 +222,7 @@ namespace b_Setup
                     case "tabiOtherMachineSetting":
                         //結束               
                         //建立Link檔       
-                        string vbs = CreateVBS();
-                        WriteToTemp(vbs);
-                        RunProcess();                        
+                        ShortCut.CreateDesktopLink("AutoScale", installPath + @"\AWS\Debug\AutoScale.exe");
                         this.Close();
                         break;
                   }

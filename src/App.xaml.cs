@@ -15,6 +15,9 @@ namespace b_Setup
             Window window;
             switch (e.Args.Length > 0 ? e.Args[0] : "")
             {
+                case "Setup":
+                    window = new Setup();
+                    break;
                 default:
                     window = new AWS();
                     break;
