@@ -18,6 +18,9 @@ namespace b_Setup
                 case "Setup":
                     window = new Setup();
                     break;
+                case "MainSetup":
+                    window = new MainSetup();
+                    break;
                 default:
                     window = new AWS();
                     break;
