@@ -7,7 +7,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using b_Setup.Common;
 using System.Threading;
 namespace b_Setup
@@ -15,7 +14,7 @@ namespace b_Setup
     /// <summary>
     /// AWS.xaml 的交互逻辑
     /// </summary>
-    public partial class AWS : Window
+    public partial class AWS : StepWindow
     {
         //預計線別
         private LineNoEnum LineNO = LineNoEnum.Line_No_1;
@@ -37,25 +36,6 @@ namespace b_Setup
             awsOtherMachine.NextClick += AWS_NextClick;
             awsOtherMachine.PreviousClick += AWS_PreviousClick;
         }
-
-        #region Window Event
-        private void minButton_Click(object sender, RoutedEventArgs e)
-        {
-            WindowState = System.Windows.WindowState.Minimized;
-        }
-
-        private void closeButton_Click(object sender, RoutedEventArgs e)
-        {
-            this.Close();
-        }
-
-        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-            if (e.LeftButton == MouseButtonState.Pressed)
-                DragMove();
-        }
-
-        #endregion
 
         #region Unzip Event
         /// <summary>
@@ -195,13 +175,9 @@ namespace b_Setup
         {
             try
             {
-                int idStep = menuTabControl.SelectedIndex;
-                if (idStep < 0)
-                    return;
-                TabItem item = (TabItem)menuTabControl.Items[idStep];
                 // Steps are chosen by tab name rather than index. Leaving the Copy page is done by
                 // CopyStep_NextClick, which also records the line.
-                switch (item.Name)
+                switch (SelectedStepName(menuTabControl))
                 {
                     case "tabiFilePath":
                         tabiCopy.IsSelected = true;
@@ -252,11 +228,7 @@ namespace b_Setup
         {
             try
             {
-                int idStep = menuTabControl.SelectedIndex;
-                if (idStep < 0)
-                    return;
-                TabItem item = (TabItem)menuTabControl.Items[idStep];
-                switch (item.Name)
+                switch (SelectedStepName(menuTabControl))
                 {
                     case "tabiFilePath":
                         break;
@@ -293,11 +265,7 @@ namespace b_Setup
                 // pages. Only a change coming from a tab control drives the steps.
                 if (e.Source is TabControl)
                 {                    
-                      int idStep = menuTabControl.SelectedIndex;
-                      if (idStep < 0)
-                          return;
-                      TabItem item = (TabItem)menuTabControl.Items[idStep];
-                      switch (item.Name)
+                      switch (SelectedStepName(menuTabControl))
                       {
                           case "tabiFilePath":
                               break;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using b_Setup.Common;
 
 namespace b_Setup
@@ -10,7 +9,7 @@ namespace b_Setup
     /// <summary>
     /// MainSetup.xaml 的交互逻辑：主秤、微量秤的安装向导
     /// </summary>
-    public partial class MainSetup : Window
+    public partial class MainSetup : StepWindow
     {
         public MainSetup()
         {
@@ -29,25 +28,6 @@ namespace b_Setup
             uPLCSettingStep.NextClick += obj => MainSetup_NextClick();
             uPLCSettingStep.PreviousClick += MainSetup_PreviousClick;
         }
-
-        #region Window Event
-        private void minButton_Click(object sender, RoutedEventArgs e)
-        {
-            WindowState = System.Windows.WindowState.Minimized;
-        }
-
-        private void closeButton_Click(object sender, RoutedEventArgs e)
-        {
-            this.Close();
-        }
-
-        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-            if (e.LeftButton == MouseButtonState.Pressed)
-                DragMove();
-        }
-
-        #endregion
 
         /// <summary>
         /// 秤的种类对应的数据库页；另一个数据库页不显示
@@ -75,11 +55,7 @@ namespace b_Setup
         {
             try
             {
-                int idStep = menuTabControl.SelectedIndex;
-                if (idStep < 0)
-                    return;
-                TabItem item = (TabItem)menuTabControl.Items[idStep];
-                switch (item.Name)
+                switch (SelectedStepName(menuTabControl))
                 {
                     case "tabiFilePath":
                         tabiSourcePath.IsSelected = true;
@@ -116,11 +92,7 @@ namespace b_Setup
         {
             try
             {
-                int idStep = menuTabControl.SelectedIndex;
-                if (idStep < 0)
-                    return;
-                TabItem item = (TabItem)menuTabControl.Items[idStep];
-                switch (item.Name)
+                switch (SelectedStepName(menuTabControl))
                 {
                     case "tabiSourcePath":
                         tabiFilePath.IsSelected = true;
@@ -154,11 +126,7 @@ namespace b_Setup
                 // pages. Only a change coming from a tab control drives the steps.
                 if (e.Source is TabControl)
                 {
-                    int idStep = menuTabControl.SelectedIndex;
-                    if (idStep < 0)
-                        return;
-                    TabItem item = (TabItem)menuTabControl.Items[idStep];
-                    switch (item.Name)
+                    switch (SelectedStepName(menuTabControl))
                     {
                         case "tabiSourcePath":
                             uSourcePathStep.Initialize();

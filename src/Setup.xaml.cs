@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using b_Setup.Common;
 
 namespace b_Setup
@@ -11,7 +10,7 @@ namespace b_Setup
     /// <summary>
     /// Setup.xaml 的交互逻辑：AutoWeighingSystem 安装向导
     /// </summary>
-    public partial class Setup : Window
+    public partial class Setup : StepWindow
     {
         //預計線別
         private LineNoEnum LineNO = LineNoEnum.Line_No_1;
@@ -36,25 +35,6 @@ namespace b_Setup
             uProcessStep.InstallComplate += uProcessStep_InstallComplate;
         }
 
-        #region Window Event
-        private void minButton_Click(object sender, RoutedEventArgs e)
-        {
-            WindowState = System.Windows.WindowState.Minimized;
-        }
-
-        private void closeButton_Click(object sender, RoutedEventArgs e)
-        {
-            this.Close();
-        }
-
-        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-            if (e.LeftButton == MouseButtonState.Pressed)
-                DragMove();
-        }
-
-        #endregion
-
         /// <summary>
         /// 安装完成：建立桌面快捷方式，关闭向导
         /// </summary>
@@ -71,13 +51,9 @@ namespace b_Setup
         {
             try
             {
-                int idStep = menuTabControl.SelectedIndex;
-                if (idStep < 0)
-                    return;
-                TabItem item = (TabItem)menuTabControl.Items[idStep];
                 // Leaving the Copy page is done by CopyStep_NextClick, which also records the
                 // line, and the process page ends the wizard through InstallComplate.
-                switch (item.Name)
+                switch (SelectedStepName(menuTabControl))
                 {
                     case "tabiFilePath":
                         tabiCopy.IsSelected = true;
@@ -122,11 +98,7 @@ namespace b_Setup
         {
             try
             {
-                int idStep = menuTabControl.SelectedIndex;
-                if (idStep < 0)
-                    return;
-                TabItem item = (TabItem)menuTabControl.Items[idStep];
-                switch (item.Name)
+                switch (SelectedStepName(menuTabControl))
                 {
                     case "tabiCopy":
                         tabiFilePath.IsSelected = true;
@@ -165,11 +137,7 @@ namespace b_Setup
                 // pages. Only a change coming from a tab control drives the steps.
                 if (e.Source is TabControl)
                 {
-                    int idStep = menuTabControl.SelectedIndex;
-                    if (idStep < 0)
-                        return;
-                    TabItem item = (TabItem)menuTabControl.Items[idStep];
-                    switch (item.Name)
+                    switch (SelectedStepName(menuTabControl))
                     {
                         case "tabiCopy":
                             uCopyStep.UnZipFile(AppDomain.CurrentDomain.BaseDirectory + "AutoWeighingSystem.zip");
