@@ -75,7 +75,7 @@ namespace b_Setup.SetupControl
                 // The buttons are disabled here on the UI thread and enabled again in
                 // RunWorkerCompleted, also when the archive is missing. An exception inside DoWork
                 // does not reach the catch below, because BackgroundWorker passes it to
-                // RunWorkerCompleted.
+                // RunWorkerCompleted, which shows it.
                 btnNext.IsEnabled = false;
                 btnPrevious.IsEnabled = false;
                 //背景執行
@@ -143,6 +143,10 @@ namespace b_Setup.SetupControl
                     //解壓縮完成
                     bk.RunWorkerCompleted += (send, args) =>
                     {
+                        if (args.Error != null)
+                        {
+                            MessageBox.Show(args.Error.Message);
+                        }
                         btnNext.IsEnabled = true;
                         btnPrevious.IsEnabled = true;
                         bk.Dispose();
