@@ -111,7 +111,7 @@ namespace b_Setup.SetupControl
         /// Sets IP and StationNo on every DeviceService whose Name is in the list, using an exact,
         /// case-sensitive match. Other elements are left unchanged. A missing attribute only shows
         /// a message, and the file is saved even when nothing matched. Returns false only when an
-        /// exception is thrown.
+        /// exception is thrown, after showing it.
         /// </summary>
         internal static bool SavePLCIP(string path, List<string> name, string ip, string stationNo)
         {
@@ -165,8 +165,9 @@ namespace b_Setup.SetupControl
 
                 returnValue = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
                 returnValue = false;
             }
             return returnValue;
