@@ -172,9 +172,10 @@ namespace b_Setup.SetupStep
                                 break;
 
                             case "ScanBarcodeCOM":
-                                // Only the port name, the first field, is shown. The remaining
-                                // serial fields are always rewritten with fixed values on save.
-                                string[] commaxs = appconfigs[key].Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                                // Only the port name, the first field, is shown, empty when no port
+                                // was chosen. The remaining serial fields are always rewritten with
+                                // fixed values on save.
+                                string[] commaxs = appconfigs[key].Split(new char[1] { ',' }, StringSplitOptions.None);
                                 if (commaxs.Count() > 0)
                                 {
                                     cbCOM.Text = commaxs[0];
@@ -265,7 +266,7 @@ namespace b_Setup.SetupStep
 
                     // Stored as the selected port followed by fixed serial settings, e.g.
                     // "COM3,19200,0,8,1". With no port selected the first field is empty, and
-                    // getconfig then leaves the combo box unchanged.
+                    // getconfig then shows no port.
                     newconfigs.Add("ScanBarcodeCOM", cbCOM.Text
                         + ",19200,0,8,1");
                     //橡胶检验配置信息
