@@ -99,7 +99,6 @@ namespace b_Setup.SetupStep
                         }
 
                     }
-                    xmlDoc.Save(RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "DeviceSettings.xml");
                 }
                 else
                 {
