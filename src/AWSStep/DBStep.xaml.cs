@@ -59,7 +59,7 @@ namespace b_Setup.AWSStep
         {
             bool resultflag = false;
             //判断数据库连接
-            string strSqlConn = new SqlConnectionStringBuilder { DataSource = strHost, InitialCatalog = "master", UserID = "sa", Password = "YOUR_SA_PASSWORD" }.ConnectionString;
+            string strSqlConn = new SqlConnectionStringBuilder { DataSource = strHost, InitialCatalog = "master", UserID = "sa", Password = Common.RealTimeValue.SaPassword }.ConnectionString;
             using (SqlConnection conn = new SqlConnection(strSqlConn))
             {
                 try
@@ -129,7 +129,7 @@ namespace b_Setup.AWSStep
             // as a bad connection string, in the same way.
             try
             {
-                string strSqlConn = new SqlConnectionStringBuilder { DataSource = strHost, InitialCatalog = "master", UserID = "sa", Password = "YOUR_SA_PASSWORD" }.ConnectionString;
+                string strSqlConn = new SqlConnectionStringBuilder { DataSource = strHost, InitialCatalog = "master", UserID = "sa", Password = Common.RealTimeValue.SaPassword }.ConnectionString;
                 using (SqlConnection conn = new SqlConnection(strSqlConn))
                 {
                     try
@@ -142,7 +142,9 @@ namespace b_Setup.AWSStep
                         restoreSqlCmd.Parameters.AddWithValue("@mdfFile", installFilePath + string.Format(@"\AWS\DB\{0}.mdf", dataBaseName));
                         restoreSqlCmd.Parameters.AddWithValue("@ldfFile", installFilePath + string.Format(@"\AWS\DB\{0}_log.ldf", dataBaseName));
                         // The outcome is shown to the user here. True is returned only when the
-                        // whole script ran without an exception.
+                        // whole script ran without an exception. A restore may take longer than the
+                        // default 30 seconds, so it is not timed out.
+                        restoreSqlCmd.CommandTimeout = 0;
                         int intResult = restoreSqlCmd.ExecuteNonQuery();
                         MessageBox.Show(dataBaseName + "配置成功");
                         resultflag = true;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Configuration;
 
 namespace b_Setup.Common
 {
@@ -18,6 +19,8 @@ namespace b_Setup.Common
         //本地数据库、原料区数据库
         public static string LocalDBName = @"127.0.0.1\SQLExpress";
         public static string LocalMaterialDBName = "";
+        //数据库 sa 密码，在 b_Setup.exe.config 的 appSettings 中设定
+        public static string SaPassword = ConfigurationManager.AppSettings["SaPassword"];
         //本机IP、PLC IP、站号
         public static string pcIP = "";
         public static string plcIP = "";

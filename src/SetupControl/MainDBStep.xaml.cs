@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Text;
@@ -79,7 +80,7 @@ namespace b_Setup.SetupControl
         private bool SqlConnectionTest(string strHost)
         {
             bool isConnectValid = false;
-            string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd=YOUR_SA_PASSWORD", strHost);
+            string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, Common.RealTimeValue.SaPassword);
             using (SqlConnection con = new SqlConnection(SqlConStr))
             {
                 try
@@ -110,12 +111,39 @@ namespace b_Setup.SetupControl
 
         private void btnRemoteDBRestore_Click(object sender, RoutedEventArgs e)
         {
-            if (!File.Exists(Common.RealTimeValue.installFilePath + @"\DB\LineInventory.bak"))
+            // The raw-material server opens the backup on its own disk, so it is looked for there.
+            if (!ServerFileExists(Common.RealTimeValue.installFilePath + @"\DB\LineInventory.bak", txtRemoteHost.Text))
             {
                 MessageBox.Show("原料区数据库文件不存在");
                 return;
             }
             bool bRemoteResult = RestoreDataBase("LineInventory", txtRemoteHost.Text);
+        }
+
+        /// <summary>
+        /// Asks the SQL Server on strHost whether path is on its disk, where RESTORE reads it. A
+        /// server that can't be reached shows its error and counts as not having the file.
+        /// </summary>
+        internal static bool ServerFileExists(string path, string strHost)
+        {
+            string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, Common.RealTimeValue.SaPassword);
+            using (SqlConnection con = new SqlConnection(SqlConStr))
+            {
+                try
+                {
+                    con.Open();
+                    SqlCommand cmd = new SqlCommand("exec master.dbo.xp_fileexist @path, @exists output", con);
+                    cmd.Parameters.AddWithValue("@path", path);
+                    cmd.Parameters.Add("@exists", SqlDbType.Int).Direction = ParameterDirection.Output;
+                    cmd.ExecuteNonQuery();
+                    return (int)cmd.Parameters["@exists"].Value == 1;
+                }
+                catch (SqlException exc)
+                {
+                    MessageBox.Show(exc.Message);
+                    return false;
+                }
+            }
         }
 
         /// <summary>
@@ -158,7 +186,7 @@ namespace b_Setup.SetupControl
 
             try
             {
-                string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd=YOUR_SA_PASSWORD", strHost);
+                string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, Common.RealTimeValue.SaPassword);
 
                 using (SqlConnection con = new SqlConnection(SqlConStr))
                 {
@@ -173,20 +201,23 @@ namespace b_Setup.SetupControl
                         cmd.Parameters.AddWithValue("@mdfPath", Common.RealTimeValue.installFilePath + string.Format(@"\DB\{0}.mdf", dataBaseName));
                         cmd.Parameters.AddWithValue("@logName", dataBaseName + "_log");
                         cmd.Parameters.AddWithValue("@ldfPath", Common.RealTimeValue.installFilePath + string.Format(@"\DB\{0}_log.ldf", dataBaseName));
-                        // Runs under the default 30-second command timeout; a restore taking
-                        // longer surfaces as SqlException and yields false.
+                        // A restore may take longer than the default 30 seconds, so it is not timed
+                        // out.
+                        cmd.CommandTimeout = 0;
                         int result = cmd.ExecuteNonQuery();
                         MessageBox.Show(dataBaseName + "配置成功");
                         isBackDBValid = true;
                     }
-                    catch (SqlException)
+                    catch (SqlException ex)
                     {
+                        MessageBox.Show(dataBaseName + "配置失败" + ex.Message);
                         isBackDBValid = false;
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(dataBaseName + "配置失败" + ex.Message);
                 isBackDBValid = false;
             }
             return isBackDBValid;
@@ -198,7 +229,7 @@ namespace b_Setup.SetupControl
         /// </summary>
         private void btnRemoteServer_Click(object sender, RoutedEventArgs e)
         {
-            string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd=YOUR_SA_PASSWORD", txtLocalHost.Text.Trim());
+            string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", txtLocalHost.Text.Trim(), Common.RealTimeValue.SaPassword);
             using (SqlConnection con = new SqlConnection(SqlConStr))
             {
                 try
@@ -208,25 +239,26 @@ namespace b_Setup.SetupControl
                     backStr.AppendLine(" if((select COUNT(1) from sys.servers where name='Tanks')>0) ");
                     backStr.AppendLine(" begin ");
                     backStr.AppendLine(" exec sp_droplinkedsrvlogin 'Tanks',null ");
-                    backStr.AppendLine(" exec sp_dropserver 'Tanks' ");
+                    backStr.AppendLine(" exec sp_dropserver 'Tanks','droplogins' ");
                     backStr.AppendLine(" end ");
                     backStr.AppendLine(" exec sp_addlinkedserver 'Tanks','','SQLOLEDB',@remoteHost ");
-                    // With useself false and no local login given, every local login reaches the
-                    // remote host as sa.
-                    backStr.AppendLine(" exec sp_addlinkedsrvlogin 'Tanks','false',null,'sa','YOUR_SA_PASSWORD' ");
+                    // Only the local sa login reaches the remote host as sa; other local logins
+                    // keep the default mapping to themselves.
+                    backStr.AppendLine(" exec sp_addlinkedsrvlogin 'Tanks','false','sa','sa',@saPassword ");
 
                     backStr.AppendLine(" if((select COUNT(1) from sys.servers where name='Tanks2')>0) ");
                     backStr.AppendLine(" begin ");
                     backStr.AppendLine(" exec sp_droplinkedsrvlogin 'Tanks2',null ");
-                    backStr.AppendLine(" exec sp_dropserver 'Tanks2' ");
+                    backStr.AppendLine(" exec sp_dropserver 'Tanks2','droplogins' ");
                     backStr.AppendLine(" end ");
                     backStr.AppendLine(" exec sp_addlinkedserver 'Tanks2','','SQLOLEDB',@remoteHost ");
-                    backStr.AppendLine(" exec sp_addlinkedsrvlogin 'Tanks2','false',null,'sa','YOUR_SA_PASSWORD' ");
+                    backStr.AppendLine(" exec sp_addlinkedsrvlogin 'Tanks2','false','sa','sa',@saPassword ");
 
                     SqlCommand cmd = new SqlCommand(backStr.ToString(), con);
-                    // Only the remote host is a parameter; the connection itself goes to the host
-                    // in the local box.
+                    // The remote host and the sa password are parameters; the connection itself goes
+                    // to the host in the local box.
                     cmd.Parameters.AddWithValue("@remoteHost", txtRemoteHost.Text.Trim());
+                    cmd.Parameters.AddWithValue("@saPassword", Common.RealTimeValue.SaPassword);
                     int result = cmd.ExecuteNonQuery();
                     MessageBox.Show("配置成功");
                 }

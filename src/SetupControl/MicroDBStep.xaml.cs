@@ -53,7 +53,7 @@ namespace b_Setup.SetupControl
         private bool SqlConnectionTest(string strHost)
         {
             bool isConnectValid = false;
-            string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd=YOUR_SA_PASSWORD", strHost);
+            string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, Common.RealTimeValue.SaPassword);
             using (SqlConnection con = new SqlConnection(SqlConStr))
             {
                 try
@@ -120,7 +120,7 @@ namespace b_Setup.SetupControl
 
             try
             {
-                string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd=YOUR_SA_PASSWORD", strHost);
+                string SqlConStr = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, Common.RealTimeValue.SaPassword);
 
                 using (SqlConnection con = new SqlConnection(SqlConStr))
                 {
@@ -133,8 +133,9 @@ namespace b_Setup.SetupControl
                         cmd.Parameters.AddWithValue("@mdfPath", Common.RealTimeValue.installFilePath + string.Format(@"\DB\{0}.mdf", dataBaseName));
                         cmd.Parameters.AddWithValue("@logName", dataBaseName + "_log");
                         cmd.Parameters.AddWithValue("@ldfPath", Common.RealTimeValue.installFilePath + string.Format(@"\DB\{0}_log.ldf", dataBaseName));
-                        // The default 30-second command timeout applies; a longer restore ends in
-                        // the failure branch.
+                        // A restore may take longer than the default 30 seconds, so it is not timed
+                        // out.
+                        cmd.CommandTimeout = 0;
                         int result = cmd.ExecuteNonQuery();
                         MessageBox.Show(dataBaseName + "配置成功");
                         isBackDBValid = true;

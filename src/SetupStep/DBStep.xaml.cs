@@ -81,7 +81,7 @@ namespace b_Setup.SetupStep
             bool blnFlag = false;
             // Connects to master as sa, so success only proves the server answers with these
             // credentials. It does not prove any system database exists.
-            string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd=YOUR_SA_PASSWORD", strHost); ;
+            string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, RealTimeValue.SaPassword); ;
 
             using (SqlConnection conn = new SqlConnection(connetionString))
             {
@@ -105,8 +105,7 @@ namespace b_Setup.SetupStep
             if (File.Exists(RealTimeValue.installFilePath + @"\AutoWeighingSystem\DB\AMMWS.bak"))
             {
                 // The two restores run independently, so a missing main backup does not stop the
-                // language database. The return value is ignored, so a failed restore shows no
-                // message here.
+                // language database. A failed restore shows its own message.
                 this.RestoreDataBase("AMMWS", this.txtLocalHost.Text);
             }
             else
@@ -126,7 +125,8 @@ namespace b_Setup.SetupStep
 
         private void btnRemoteDBRestore_Click(object sender, RoutedEventArgs e)
         {
-            if (File.Exists(RealTimeValue.installFilePath + @"\AutoWeighingSystem\DB\LineInventory.bak"))
+            // The raw-material server opens the backup on its own disk, so it is looked for there.
+            if (SetupControl.MainDBStep.ServerFileExists(RealTimeValue.installFilePath + @"\AutoWeighingSystem\DB\LineInventory.bak", this.txtRemoteHost.Text))
             {
                 this.RestoreDataBase("LineInventory", this.txtRemoteHost.Text);
             }
@@ -140,7 +140,7 @@ namespace b_Setup.SetupStep
         /// Restores dataBaseName on strHost and places the data and log files next to the backup.
         /// With install path C:\Setup and "AMMWS" that is C:\Setup\AutoWeighingSystem\DB\AMMWS.bak,
         /// AMMWS.mdf and AMMWS_log.ldf. These paths are resolved by the SQL Server on strHost, not
-        /// by this machine. Returns false on any failure without telling the user.
+        /// by this machine. Returns false on any failure, after showing it to the user.
         /// </summary>
         private bool RestoreDataBase(string dataBaseName, string strHost)
         {
@@ -185,7 +185,7 @@ namespace b_Setup.SetupStep
 
             try
             {
-                string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd=YOUR_SA_PASSWORD", strHost); ;
+                string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, RealTimeValue.SaPassword); ;
 
                 using (SqlConnection conn = new SqlConnection(connetionString))
                 {
@@ -198,20 +198,25 @@ namespace b_Setup.SetupStep
                         cmd.Parameters.AddWithValue("@bakPath", RealTimeValue.installFilePath + string.Format(@"\AutoWeighingSystem\DB\{0}.bak", dataBaseName));
                         cmd.Parameters.AddWithValue("@mdfPath", RealTimeValue.installFilePath + string.Format(@"\AutoWeighingSystem\DB\{0}.mdf", dataBaseName));
                         cmd.Parameters.AddWithValue("@logPath", RealTimeValue.installFilePath + string.Format(@"\AutoWeighingSystem\DB\{0}_log.ldf", dataBaseName));
+                        // A restore may take longer than the default 30 seconds, so it is not timed
+                        // out.
+                        cmd.CommandTimeout = 0;
                         int info = cmd.ExecuteNonQuery();
 
                         MessageBox.Show(dataBaseName + "配置成功");
 
                         blnFlag = true;
                     }
-                    catch (SqlException)
+                    catch (SqlException ex)
                     {
+                        MessageBox.Show(dataBaseName + "配置失败" + ex.Message);
                         blnFlag = false;
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(dataBaseName + "配置失败" + ex.Message);
                 blnFlag = false;
             }
 
@@ -228,7 +233,7 @@ namespace b_Setup.SetupStep
             // instead of exception text.
             if (this.SqlConnectionTest(this.txtRemoteHost.Text.Trim()))
             {
-                string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd=YOUR_SA_PASSWORD", this.txtRemoteHost.Text.Trim());
+                string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", this.txtRemoteHost.Text.Trim(), RealTimeValue.SaPassword);
 
                 using (SqlConnection conn = new SqlConnection(connetionString))
                 {
@@ -237,20 +242,21 @@ namespace b_Setup.SetupStep
                         conn.Open();     //打开连接
 
                         StringBuilder sbSQL = new StringBuilder();
-                        // Drops any existing 'Tanks' so the button can be pressed again. Its login
-                        // mappings are removed before the server itself.
+                        // Drops any existing 'Tanks' so the button can be pressed again. Its default
+                        // login mapping is removed first, the others with the server itself.
                         sbSQL.AppendLine(" if((select COUNT(1) from sys.servers where name='Tanks')>0) ");
                         sbSQL.AppendLine(" begin ");
                         sbSQL.AppendLine(" exec sp_droplinkedsrvlogin 'Tanks',null ");
-                        sbSQL.AppendLine(" exec sp_dropserver 'Tanks' ");
+                        sbSQL.AppendLine(" exec sp_dropserver 'Tanks','droplogins' ");
                         sbSQL.AppendLine(" end ");
                         sbSQL.AppendLine(" exec sp_addlinkedserver 'Tanks','','SQLOLEDB',@dataSource ");
-                        // 'false' with a null local login maps every local login to sa on the
-                        // linked server.
-                        sbSQL.AppendLine(" exec sp_addlinkedsrvlogin 'Tanks','false',null,'sa','YOUR_SA_PASSWORD' ");
+                        // Only the local sa login is mapped to sa on the linked server; other local
+                        // logins keep the default mapping to themselves.
+                        sbSQL.AppendLine(" exec sp_addlinkedsrvlogin 'Tanks','false','sa','sa',@saPassword ");
 
                         SqlCommand cmd = new SqlCommand(sbSQL.ToString(), conn);
                         cmd.Parameters.AddWithValue("@dataSource", this.txtRemoteHost.Text.Trim());
+                        cmd.Parameters.AddWithValue("@saPassword", RealTimeValue.SaPassword);
                         int info = cmd.ExecuteNonQuery();
 
                         MessageBox.Show("配置成功");
