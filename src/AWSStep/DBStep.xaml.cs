@@ -124,7 +124,6 @@ namespace b_Setup.AWSStep
             restoreBuilder.AppendLine(" restore database  @dbname From disk = @bakFile ");
             restoreBuilder.AppendLine("  WITH MOVE @dbname TO @mdfFile,  ");
             restoreBuilder.AppendLine("  MOVE @logName TO @ldfFile ");
-            string strRestoreSql = restoreBuilder.ToString();
             // The inner catch covers server errors. The outer one reports any other failure, such
             // as a bad connection string, in the same way.
             try
@@ -145,7 +144,7 @@ namespace b_Setup.AWSStep
                         // whole script ran without an exception. A restore may take longer than the
                         // default 30 seconds, so it is not timed out.
                         restoreSqlCmd.CommandTimeout = 0;
-                        int intResult = restoreSqlCmd.ExecuteNonQuery();
+                        restoreSqlCmd.ExecuteNonQuery();
                         MessageBox.Show(dataBaseName + "配置成功");
                         resultflag = true;
                     }

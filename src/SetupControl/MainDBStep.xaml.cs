@@ -117,7 +117,7 @@ namespace b_Setup.SetupControl
                 MessageBox.Show("原料区数据库文件不存在");
                 return;
             }
-            bool bRemoteResult = RestoreDataBase("LineInventory", txtRemoteHost.Text);
+            RestoreDataBase("LineInventory", txtRemoteHost.Text);
         }
 
         /// <summary>
@@ -182,7 +182,6 @@ namespace b_Setup.SetupControl
             backStr.AppendLine(" restore database  @dbname From disk = @bakPath ");
             backStr.AppendLine("  WITH REPLACE, MOVE @dbname TO @mdfPath,  ");
             backStr.AppendLine("  MOVE @logName TO @ldfPath ");
-            string strSQL = backStr.ToString();
 
             try
             {
@@ -204,7 +203,7 @@ namespace b_Setup.SetupControl
                         // A restore may take longer than the default 30 seconds, so it is not timed
                         // out.
                         cmd.CommandTimeout = 0;
-                        int result = cmd.ExecuteNonQuery();
+                        cmd.ExecuteNonQuery();
                         MessageBox.Show(dataBaseName + "配置成功");
                         isBackDBValid = true;
                     }
@@ -259,7 +258,7 @@ namespace b_Setup.SetupControl
                     // to the host in the local box.
                     cmd.Parameters.AddWithValue("@remoteHost", txtRemoteHost.Text.Trim());
                     cmd.Parameters.AddWithValue("@saPassword", Common.RealTimeValue.SaPassword);
-                    int result = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                     MessageBox.Show("配置成功");
                 }
                 catch (SqlException exc)

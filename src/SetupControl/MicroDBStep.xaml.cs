@@ -116,7 +116,6 @@ namespace b_Setup.SetupControl
             backStr.AppendLine(" restore database  @dbname From disk = @bakPath ");
             backStr.AppendLine("  WITH REPLACE, MOVE @dbname TO @mdfPath,  ");
             backStr.AppendLine("  MOVE @logName TO @ldfPath ");
-            string strSQL = backStr.ToString();
 
             try
             {
@@ -136,7 +135,7 @@ namespace b_Setup.SetupControl
                         // A restore may take longer than the default 30 seconds, so it is not timed
                         // out.
                         cmd.CommandTimeout = 0;
-                        int result = cmd.ExecuteNonQuery();
+                        cmd.ExecuteNonQuery();
                         MessageBox.Show(dataBaseName + "配置成功");
                         isBackDBValid = true;
                     }

@@ -181,8 +181,6 @@ namespace b_Setup.SetupStep
                     dataBaseName
                     ));
 
-            string sql = sbSQL.ToString();
-
             try
             {
                 string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, RealTimeValue.SaPassword); ;
@@ -201,7 +199,7 @@ namespace b_Setup.SetupStep
                         // A restore may take longer than the default 30 seconds, so it is not timed
                         // out.
                         cmd.CommandTimeout = 0;
-                        int info = cmd.ExecuteNonQuery();
+                        cmd.ExecuteNonQuery();
 
                         MessageBox.Show(dataBaseName + "配置成功");
 
@@ -257,7 +255,7 @@ namespace b_Setup.SetupStep
                         SqlCommand cmd = new SqlCommand(sbSQL.ToString(), conn);
                         cmd.Parameters.AddWithValue("@dataSource", this.txtRemoteHost.Text.Trim());
                         cmd.Parameters.AddWithValue("@saPassword", RealTimeValue.SaPassword);
-                        int info = cmd.ExecuteNonQuery();
+                        cmd.ExecuteNonQuery();
 
                         MessageBox.Show("配置成功");
                     }
