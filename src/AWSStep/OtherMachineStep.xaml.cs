@@ -48,7 +48,7 @@ namespace b_Setup.AWSStep
                             item2.txtText = setConfig[item2.AttributeKey];
                             break;
                         case EucKeyValue.ColumnCheckBox:
-                            item2.cbCheck = setConfig[item2.AttributeKey] == "Y" ? true : false;
+                            item2.cbCheck = setConfig[item2.AttributeKey] == "Y";
                             break;
                         case EucKeyValue.ColumnComboBox:
                             item2.LanguageValue = setConfig[item2.AttributeKey];
@@ -89,7 +89,7 @@ namespace b_Setup.AWSStep
                             setConfig.Add(item2.AttributeKey, item2.txtText);
                             break;
                         case EucKeyValue.ColumnCheckBox:
-                            setConfig.Add(item2.AttributeKey, item2.cbCheck ? "Y" : "N"); ;
+                            setConfig.Add(item2.AttributeKey, item2.cbCheck ? "Y" : "N");
                             break;
                         case EucKeyValue.ColumnComboBox:
                             setConfig.Add(item2.AttributeKey, item2.LanguageValue);

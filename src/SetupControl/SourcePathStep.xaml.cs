@@ -23,7 +23,7 @@ namespace b_Setup.SetupControl
         {
             // The material database package can be picked only for scale types other than
             // MicroScale.
-            cbDB2.IsEnabled = RealTimeValue.ScaleCode == ScaleCodeEnum.MicroScale ? false : true;
+            cbDB2.IsEnabled = RealTimeValue.ScaleCode != ScaleCodeEnum.MicroScale;
 
             txtFilePathApp.Text = RealTimeValue.sourceAppFilePath;
             txtFilePathDB.Text = RealTimeValue.sourceDBFilePath;

@@ -81,7 +81,7 @@ namespace b_Setup.SetupStep
             bool blnFlag = false;
             // Connects to master as sa, so success only proves the server answers with these
             // credentials. It does not prove any system database exists.
-            string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, RealTimeValue.SaPassword); ;
+            string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, RealTimeValue.SaPassword);
 
             using (SqlConnection conn = new SqlConnection(connetionString))
             {
@@ -183,7 +183,7 @@ namespace b_Setup.SetupStep
 
             try
             {
-                string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, RealTimeValue.SaPassword); ;
+                string connetionString = string.Format("Data Source={0};Initial Catalog=master;User ID=sa;Pwd={1}", strHost, RealTimeValue.SaPassword);
 
                 using (SqlConnection conn = new SqlConnection(connetionString))
                 {

@@ -197,8 +197,8 @@ namespace b_Setup.SetupStep
                                         {
                                             switch (strNumT[0])
                                             {
-                                                case "2": cbSmallShelf.IsChecked = strNumT[1] == "Y" ? true : false; cbSmallreScan.IsChecked = strNumT[2] == "Y" ? true : false; cbSmallWeight.IsChecked = strNumT[3] == "Y" ? true : false; break;
-                                                case "5": cbRubberShelf.IsChecked = strNumT[1] == "Y" ? true : false; cbRubberreScan.IsChecked = strNumT[2] == "Y" ? true : false; cbRubberWeight.IsChecked = strNumT[3] == "Y" ? true : false; break;
+                                                case "2": cbSmallShelf.IsChecked = strNumT[1] == "Y"; cbSmallreScan.IsChecked = strNumT[2] == "Y"; cbSmallWeight.IsChecked = strNumT[3] == "Y"; break;
+                                                case "5": cbRubberShelf.IsChecked = strNumT[1] == "Y"; cbRubberreScan.IsChecked = strNumT[2] == "Y"; cbRubberWeight.IsChecked = strNumT[3] == "Y"; break;
                                             }
                                         }
                                     }
