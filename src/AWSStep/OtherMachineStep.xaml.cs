@@ -36,31 +36,30 @@ namespace b_Setup.AWSStep
         {
             this.file = file;
             Dictionary<string, string> setConfig = ch.GetAppConfigs(file);
-            foreach (System.Windows.Controls.Control item in layout.Children)
+            foreach (ucKeyValue keyValue in layout.Children)
             {
-                ucKeyValue item2 = (ucKeyValue)item;
-                if (setConfig.ContainsKey(item2.AttributeKey))
+                if (setConfig.ContainsKey(keyValue.AttributeKey))
                 {
-                    switch (item2.KeyValueType)
+                    switch (keyValue.KeyValueType)
                     {
                         //这里可以根据上面的枚举自行增加其他控件
                         case EucKeyValue.ColumnTextBox:
-                            item2.txtText = setConfig[item2.AttributeKey];
+                            keyValue.txtText = setConfig[keyValue.AttributeKey];
                             break;
                         case EucKeyValue.ColumnCheckBox:
-                            item2.cbCheck = setConfig[item2.AttributeKey] == "Y";
+                            keyValue.cbCheck = setConfig[keyValue.AttributeKey] == "Y";
                             break;
                         case EucKeyValue.ColumnComboBox:
-                            item2.LanguageValue = setConfig[item2.AttributeKey];
+                            keyValue.LanguageValue = setConfig[keyValue.AttributeKey];
                             break;
                         case EucKeyValue.ColumnRsCom:
                             // Stored as "port,baud,..." so "COM1,9600,0,8,1" gives COM1 and 9600.
                             // Values with fewer than three parts are ignored.
-                            string[] value = setConfig[item2.AttributeKey].Split(new char[] { ',' });
+                            string[] value = setConfig[keyValue.AttributeKey].Split(new char[] { ',' });
                             if (value.Length > 2)
                             {
-                                item2.RsComValue = value[0];
-                                item2.BaudRateValue = value[1];
+                                keyValue.RsComValue = value[0];
+                                keyValue.BaudRateValue = value[1];
                             }
                             break;
                         default:
@@ -80,24 +79,23 @@ namespace b_Setup.AWSStep
             {
 
                 Dictionary<string, string> setConfig = new Dictionary<string, string>();
-                foreach (System.Windows.Controls.Control item in layout.Children)
+                foreach (ucKeyValue keyValue in layout.Children)
                 {
-                    ucKeyValue item2 = (ucKeyValue)item;
-                    switch (item2.KeyValueType)
+                    switch (keyValue.KeyValueType)
                     {
                         case EucKeyValue.ColumnTextBox:
-                            setConfig.Add(item2.AttributeKey, item2.txtText);
+                            setConfig.Add(keyValue.AttributeKey, keyValue.txtText);
                             break;
                         case EucKeyValue.ColumnCheckBox:
-                            setConfig.Add(item2.AttributeKey, item2.cbCheck ? "Y" : "N");
+                            setConfig.Add(keyValue.AttributeKey, keyValue.cbCheck ? "Y" : "N");
                             break;
                         case EucKeyValue.ColumnComboBox:
-                            setConfig.Add(item2.AttributeKey, item2.LanguageValue);
+                            setConfig.Add(keyValue.AttributeKey, keyValue.LanguageValue);
                             break;
                         case EucKeyValue.ColumnRsCom:
                             // Only port and baud are editable. The remaining fields are always
                             // written as 0,8,1, whatever the file held before.
-                            setConfig.Add(item2.AttributeKey, item2.RsComValue + "," + item2.BaudRateValue + ",0,8,1");
+                            setConfig.Add(keyValue.AttributeKey, keyValue.RsComValue + "," + keyValue.BaudRateValue + ",0,8,1");
                             break;
                         default:
                             break;
