@@ -44,7 +44,7 @@ namespace b_Setup.SetupStep
             {
                 // The exe path goes to ConfigHelper, and File.Exists checks the exe itself rather
                 // than a separate config file.
-                string strfileNeedMod = RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "AutoWeighingSystem" + ".exe";
+                string strfileNeedMod = RealTimeValue.installFilePath + @"\AutoWeighingSystem\Debug\AutoWeighingSystem.exe";
                 if (File.Exists(strfileNeedMod))
                 {
                     Dictionary<string, string> dic = ch.GetAppConfigs(strfileNeedMod);
@@ -111,7 +111,7 @@ namespace b_Setup.SetupStep
         {
             try
             {
-                string strfileNeedMod = RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "AutoWeighingSystem" + ".exe";
+                string strfileNeedMod = RealTimeValue.installFilePath + @"\AutoWeighingSystem\Debug\AutoWeighingSystem.exe";
                 if (File.Exists(strfileNeedMod))
                 {
                     Dictionary<string, string> TempProcessinfoDic = new Dictionary<string, string>();

@@ -32,7 +32,7 @@ namespace b_Setup.SetupStep
         {
             try
             {
-                string strfileNeedMod = RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "AutoWeighingSystem" + ".exe";
+                string strfileNeedMod = RealTimeValue.installFilePath + @"\AutoWeighingSystem\Debug\AutoWeighingSystem.exe";
                 if (File.Exists(strfileNeedMod))
                 {
                     // Keys absent from the file are never visited, so their boxes keep their
@@ -119,7 +119,7 @@ namespace b_Setup.SetupStep
         {
             try
             {
-                string strfileNeedMod = RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "AutoWeighingSystem" + ".exe";
+                string strfileNeedMod = RealTimeValue.installFilePath + @"\AutoWeighingSystem\Debug\AutoWeighingSystem.exe";
                 if (File.Exists(strfileNeedMod))
                 {
                     Dictionary<string, string> TempProcessinfoDic = new Dictionary<string, string>();

@@ -55,10 +55,10 @@ namespace b_Setup.SetupStep
             {
                 // Only Scale01 is read here, while SavePLCIP writes three device names. The loaded
                 // values therefore stand for all three only if the file already has them agreeing.
-                if (File.Exists(RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "DeviceSettings.xml"))
+                if (File.Exists(RealTimeValue.installFilePath + @"\AutoWeighingSystem\Debug\DeviceSettings.xml"))
                 {
                     XmlDocument xmlDoc = new XmlDocument();
-                    xmlDoc.Load(RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "DeviceSettings.xml");
+                    xmlDoc.Load(RealTimeValue.installFilePath + @"\AutoWeighingSystem\Debug\DeviceSettings.xml");
                     XmlElement xmlel = xmlDoc.DocumentElement;
                     // GetElementsByTagName matches DeviceService elements at any depth under the
                     // root.
@@ -114,10 +114,10 @@ namespace b_Setup.SetupStep
         {
             try
             {
-                if (File.Exists(RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "DeviceSettings.xml"))
+                if (File.Exists(RealTimeValue.installFilePath + @"\AutoWeighingSystem\Debug\DeviceSettings.xml"))
                 {
                     XmlDocument xmlDoc = new XmlDocument();
-                    xmlDoc.Load(RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "DeviceSettings.xml");
+                    xmlDoc.Load(RealTimeValue.installFilePath + @"\AutoWeighingSystem\Debug\DeviceSettings.xml");
                     XmlElement xmlel = xmlDoc.DocumentElement;
                     XmlNodeList nodelist = xmlel.GetElementsByTagName("DeviceService");
                     foreach (XmlNode xmlnodechild in nodelist)
@@ -161,7 +161,7 @@ namespace b_Setup.SetupStep
                     }
                     // Saved even after missing-attribute messages, so nodes that do have the
                     // attributes still get the new values.
-                    xmlDoc.Save(RealTimeValue.installFilePath + "\\" + "AutoWeighingSystem" + "\\" + "Debug" + "\\" + "DeviceSettings.xml");
+                    xmlDoc.Save(RealTimeValue.installFilePath + @"\AutoWeighingSystem\Debug\DeviceSettings.xml");
                 }
                 else
                 {
