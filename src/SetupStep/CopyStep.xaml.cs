@@ -31,27 +31,27 @@ namespace b_Setup.SetupStep
         {
             if (this.NextClick != null)
             {
-                if ((bool)this.rbLine1.IsChecked)
+                if (this.rbLine1.IsChecked.Value)
                 {
                     this.NextClick(LineNoEnum.Line_No_1);
                 }
-                else if ((bool)this.rbLine2.IsChecked)
+                else if (this.rbLine2.IsChecked.Value)
                 {
                     this.NextClick(LineNoEnum.Line_No_2);
                 }
-                else if ((bool)this.rbLine3.IsChecked)
+                else if (this.rbLine3.IsChecked.Value)
                 {
                     this.NextClick(LineNoEnum.Line_No_3);
                 }
-                else if ((bool)this.rbLine4.IsChecked)
+                else if (this.rbLine4.IsChecked.Value)
                 {
                     this.NextClick(LineNoEnum.Line_No_4);
                 }
-                else if ((bool)this.rbLine5.IsChecked)
+                else if (this.rbLine5.IsChecked.Value)
                 {
                     this.NextClick(LineNoEnum.Line_No_5);
                 }
-                else if ((bool)this.rbLine6.IsChecked)
+                else if (this.rbLine6.IsChecked.Value)
                 {
                     this.NextClick(LineNoEnum.Line_No_6);
                 }
