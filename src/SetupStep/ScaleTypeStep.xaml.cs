@@ -175,22 +175,22 @@ namespace b_Setup.SetupStep
                                 // Only the port name, the first field, is shown, empty when no port
                                 // was chosen. The remaining serial fields are always rewritten with
                                 // fixed values on save.
-                                string[] commaxs = appconfigs[key].Split(new char[1] { ',' }, StringSplitOptions.None);
-                                if (commaxs.Count() > 0)
+                                string[] comParts = appconfigs[key].Split(new char[1] { ',' }, StringSplitOptions.None);
+                                if (comParts.Count() > 0)
                                 {
-                                    cbCOM.Text = commaxs[0];
+                                    cbCOM.Text = comParts[0];
                                 }
                                 
                                 break;
                             case "RubberCheck":
-                                string commax = appconfigs[key];
+                                string rubberCheck = appconfigs[key];
                                 // Format is "code:shelf:rescan:weight" entries, e.g.
                                 // "2:Y:N:Y,5:N:N:Y". Entries without exactly four parts, and codes
                                 // other than 2 and 5, are ignored.
-                                string[] commaxss = commax.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                                if (commaxss.Count() > 0)
+                                string[] rubberChecks = rubberCheck.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                                if (rubberChecks.Count() > 0)
                                 {
-                                    foreach (string strNum in commaxss)
+                                    foreach (string strNum in rubberChecks)
                                     {
                                         string[] strNumT = strNum.Split(new char[1] { ':' }, StringSplitOptions.RemoveEmptyEntries);
                                         if (strNumT.Count() == 4)
